@@ -1,0 +1,6 @@
+public enum EMenuInitializeScene
+{
+    MainMenu,
+    InGame,
+    AllScene
+}

@@ -1,0 +1,8 @@
+public enum EnemyState
+{
+    Routine,
+    Alert,
+    FollowingSignature,
+    PlayerSpotted,
+    Count
+}

@@ -1,0 +1,18 @@
+using UnityEngine;
+
+public class PortalText : MonoBehaviour {
+
+    Transform parent;
+    float yOffset;
+
+	void Start ()
+    {
+        parent = transform.parent.parent;
+        yOffset = parent.GetComponent<Collider>().bounds.max.y + 0.5f;
+    }
+
+    void Update()
+    {
+        transform.position = Camera.main.WorldToScreenPoint(parent.position + new Vector3(0, yOffset, 0));
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class SignatureCylinder : MonoBehaviour {
+
+    public SignatureCylinder Previous;
+    public SignatureCylinder Next;
+}
