@@ -15,6 +15,7 @@ public class GameManager : AMonoBehaviourSingleton<GameManager>
         Splash,
         Quit,
         Menu,
+        Intro,
         GameOver,
         Pause,
         Gameplay

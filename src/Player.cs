@@ -257,7 +257,7 @@ public class Player : MonoBehaviour
         remains.AddAbsorber(absorber);
     }
 
-    public void AddWallToComputeShader(Vector3 extMin, Vector3 extMax, bool isWindow)
+    public void AddWallToComputeShader(Vector3 extMin, Vector3 extMax, bool isWindow = false)
     {
         remains.AddWall(extMin, extMax, isWindow);
     }
