@@ -10,7 +10,8 @@ using UnityEngine.UI;
 /// </summary>
 public static class Scenes
 {
-    public const string Level = "Tutorial";
+    /// <summary>The name of the level scene, which its button in the level menu loads.</summary>
+    public static string Level = "Tutorial";
 
     static readonly (string clip, EAudioChannel channel, EAudioCategory category)[] Clips =
     {
@@ -37,8 +38,9 @@ public static class Scenes
     };
 
     /// <summary>Registers the scenes in build order; levelPieces adds a test's own objects to the level.</summary>
-    public static void Register(Action levelPieces = null)
+    public static void Register(Action levelPieces = null, string levelName = "Tutorial")
     {
+        Level = levelName;
         Engine.AddShader("Particles/Additive");
         GameObject camera = CameraPrefab();
         GameObject player = PlayerPrefab();

@@ -104,8 +104,8 @@ public class Ability : MonoBehaviour
 
     void Update()
     {
-        // Only control ability in the states following gameplay
-        if (GameManager.Instance.State <= GameManager.GameState.Gameplay)  return;
+        // Only control ability during gameplay
+        if (GameManager.Instance.State < GameManager.GameState.Gameplay)  return;
 
         // Update data blitz position to always replicate the player's
         transform.position = player.transform.position;

@@ -400,6 +400,11 @@ public class Player : MonoBehaviour
 
                 dir *= Speed;
             }
+            else
+            {
+                // No control from input once the game is over.
+                dir = Vector3.zero;
+            }
 
 
         }
