@@ -59,7 +59,8 @@ public class AudioService : AMonoBehaviourSingleton<AudioService>
         }
 
         AudioClip clip = audioData.Clip;
-        int index = (int)audioData.Channel;
+        // Two sources per channel: the channel's first, and the one after it for a second clip.
+        int index = (int)audioData.Channel * 2;
 
         if (sources.Length <= index)
             return null;

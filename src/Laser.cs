@@ -14,7 +14,6 @@ public class Laser : OpeningItem
     // Inspector variables
     [SerializeField]
     float flashingTime;
-    bool isOn;
     bool pending;
     CapsuleCollider collider;
     Coroutine crtRoutine = null;
@@ -41,8 +40,8 @@ public class Laser : OpeningItem
             // Starting the ray sequence
             crtRoutine = StartCoroutine(FlashAfterTrigger());
 
-            // Setting boolean to true to activate the door opening/closing
-            isOn = !isOn;
+            // Toggling IsOn raises OnActivate, so the doors check their items
+            IsOn = !IsOn;
         }
     }
 

@@ -8,24 +8,11 @@ public class PlayerTests
     static Player Player { get { return GameManager.Instance.Player; } }
     static Ability Ability { get { return Player.GetAbility; } }
     static float Angle { get { return Ability.DosageSonar.sonarAngle.ViewAngle; } }
-    static ComputeShader Shader { get { return Host.Get<ComputeShader>(Ability.GetComponent<Remains>(), "computeShader"); } }
-    static Image Bar(int i) { return GameObject.FindGameObjectWithTag("SignatureBars").transform.GetChild(i).GetChild(0).GetComponent<Image>(); }
-
-    /// <summary>Reads or writes one field of a compute buffer's element, as the GPU kernel would.</summary>
+    static ComputeShader Shader { get { return Kit.Shader; } }
+    static Image Bar(int i) { return Kit.Bar(i); }
     static object BufferField(string buffer, string structName, int index, string field, object value = null)
     {
-        Type type = typeof(Remains).GetNestedType(structName, System.Reflection.BindingFlags.NonPublic);
-        ComputeBuffer b = Shader.GetBuffer(0, buffer);
-        Array data = Array.CreateInstance(type, b.count);
-        b.GetData(data);
-        object element = data.GetValue(index);
-        if (value != null)
-        {
-            type.GetField(field).SetValue(element, value);
-            data.SetValue(element, index);
-            b.SetData(data);
-        }
-        return type.GetField(field).GetValue(element);
+        return Kit.BufferField(buffer, structName, index, field, value);
     }
 
     [Fact]
