@@ -74,8 +74,18 @@ public static class Kit
         return fov;
     }
 
-    public static int Enemies(int id, string field)
+    /// <summary>One field of what the guards and cameras sent to the player's enemy data.</summary>
+    public static object EnemyData(int id, string field)
     {
-        return Convert.ToInt32(BufferField("enemyBuffer", "EnemyData", id, field));
+        object data = Host.Get<Array>(Player.GetAbility.GetComponent<Remains>(), "enemyData").GetValue(id);
+        return data.GetType().GetField(field).GetValue(data);
+    }
+
+    public static T Camera<T>(Vector3 position, float yaw, float viewAngle, float viewRadius) where T : MonoBehaviour
+    {
+        GameObject go = Piece(typeof(T).Name, position);
+        go.transform.eulerAngles = new Vector3(0, yaw, 0);
+        Eyes(go, viewAngle, viewRadius);
+        return go.AddComponent<T>();
     }
 }
