@@ -198,8 +198,14 @@ public class LevelTests
         Assert.InRange(GameObject.Find("Line").GetComponent<Renderer>().material.GetFloat("_Amount"), 0.1f, 0.99f);
         Assert.False(door.IsOpened);
 
-        Host.Seconds(1.6f, ("Horizontal", -1));
         Laser laser = GameObject.Find("Laser").GetComponent<Laser>();
+        for (int i = 0; i < 120 && !laser.IsOn; i++) Host.Frames(1, ("Horizontal", -1));
+        System.Collections.IList lasers = Host.Get<System.Collections.IList>(Kit.Player.GetAbility.GetComponent<Remains>(), "laserData");
+        Func<object> draw = () => lasers[0].GetType().GetField("draw").GetValue(lasers[0]);
+        object flash = draw();
+        Host.Seconds(0.1f, ("Horizontal", -1));
+        Assert.NotEqual(flash, draw());
+        Host.Seconds(1.5f, ("Horizontal", -1));
         Assert.True(laser.IsOn);
         Assert.True(door.IsOpened);
         Assert.False(door.transform.GetChild(0).GetComponent<Collider>().enabled);
