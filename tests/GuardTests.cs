@@ -32,7 +32,7 @@ public class GuardTests
         Assert.Equal(new[] { 0, 1, 2, 0, 1 }, steps.GetRange(0, 5));
         // Sent in Update, before the agent's step of the same frame.
         Assert.True(Vector3.Distance(guard.transform.position, (Vector3)Kit.EnemyData(0, "position")) < 0.05f);
-        Assert.True(Vector3.Distance(guard.transform.forward, (Vector3)Kit.EnemyData(0, "direction")) < 0.05f);
+        Assert.True(Vector3.Distance(guard.transform.TransformDirection(Vector3.forward), (Vector3)Kit.EnemyData(0, "direction")) < 0.05f);
         Assert.Equal(3f, Kit.EnemyData(0, "lifeAreaRadius"));
         Assert.Equal(5f, Kit.EnemyData(0, "viewAngle"));
     }

@@ -364,7 +364,6 @@ namespace UnityEngine
 
         // ---- scenes ----
 
-        internal static int SceneCount { get { return sceneNames.Length; } }
         internal static string SceneName(int index) { return index >= 0 && index < sceneNames.Length ? sceneNames[index] : null; }
         internal static int SceneIndex(string name) { return Array.IndexOf(sceneNames, name); }
 

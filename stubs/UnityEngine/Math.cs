@@ -323,8 +323,6 @@ namespace UnityEngine
         static readonly System.Collections.Generic.Dictionary<string, int> layers = new System.Collections.Generic.Dictionary<string, int>();
         int mask;
 
-        public int value { get { return mask; } set { mask = value; } }
-
         public static implicit operator int(LayerMask m) { return m.mask; }
         public static implicit operator LayerMask(int value) { return new LayerMask { mask = value }; }
 

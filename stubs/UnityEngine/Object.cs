@@ -252,8 +252,6 @@ namespace UnityEngine
             set { rotation = Quaternion.FromToRotation(Vector3.up, value); }
         }
 
-        public Vector3 forward { get { return rotation * Vector3.forward; } }
-
         public Transform parent
         {
             get { return parentTransform; }

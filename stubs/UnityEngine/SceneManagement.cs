@@ -14,7 +14,6 @@ namespace UnityEngine.SceneManagement
 
         public int buildIndex { get { return index - 1; } }
         public string name { get { return Engine.SceneName(buildIndex); } }
-        public bool IsValid() { return index > 0; }
 
         public static bool operator ==(Scene a, Scene b) { return a.index == b.index; }
         public static bool operator !=(Scene a, Scene b) { return a.index != b.index; }

@@ -135,9 +135,7 @@ namespace UnityEngine.UI
 
     public class Selectable : Behaviour, ISelectHandler
     {
-        [NonSerialized] internal bool highlighted;
-
-        public virtual void OnSelect(BaseEventData eventData) { highlighted = true; }
+        public virtual void OnSelect(BaseEventData eventData) { }
     }
 
     public class Button : Selectable
