@@ -181,7 +181,6 @@ public class PlayerTests
         Assert.True(AudioService.Instance.GetAudioSource("absorb", true).isPlaying);
         Assert.Equal(new[] { Player.transform.position.x, Player.transform.position.y, Player.transform.position.z }, (float[])Shader.GetValue("playerPos"));
 
-        Host.Set(Player, "characteristics", Host.Get<object>(Player, "characteristics"));
         Host.SetStruct(Player, "characteristics", ("absorbAmount", 0.1f));
         BufferField("playerBuffer", "PlayerData", 0, "absorbedAmount", 2);
         Host.Seconds(1f, ("Absorb", 1));

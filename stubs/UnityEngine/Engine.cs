@@ -381,11 +381,7 @@ namespace UnityEngine
         {
             int old = activeScene;
             foreach (GameObject go in objects.ToArray())
-            {
-                GameObject root = go;
-                while (root.transform.parent != null) root = root.transform.parent.gameObject;
-                if (!root.persistent && root == go) DestroyNow(go);
-            }
+                if (go.transform.parent == null && !go.persistent) DestroyNow(go);
             if (old >= 0) SceneManager.RaiseUnloaded(new Scene(old));
             activeScene = index;
             BeginDefer();
