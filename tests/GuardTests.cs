@@ -75,6 +75,11 @@ public class GuardTests
         Assert.InRange(guard.transform.position.x, -0.2f, 0.2f);
         Assert.True(guard.transform.position.z < -5f);
         Assert.Equal(GameManager.GameState.Gameplay, State);
+
+        // Once the trail fades, a guard without steps walks home and faces where it was placed.
+        Assert.True(Host.Until(() => guard.transform.position == new Vector3(2, 1, 0), 8f));
+        Host.Seconds(0.5f);
+        Assert.InRange(guard.transform.eulerAngles.y, 175f, 185f);
     }
 
     [Fact]

@@ -55,6 +55,7 @@ public static class Kit
         Host.Set(guard, "pauseTime", 0.5f);
         Host.Set(guard, "moveSpeed", 2f);
         Host.Set(guard, "sprintSpeed", 4f);
+        Host.Set(guard, "angularSpeed", 120f);
         Host.Set(guard, "waitAfterPlayerEntrance", 0.5f);
         Host.Set(guard, "TimeToRotateOnPlayerEntrance", 0.5f);
         Host.Set(guard, "lifeAreaRadius", 3f);

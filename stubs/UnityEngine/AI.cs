@@ -31,7 +31,7 @@ namespace UnityEngine.AI
             return true;
         }
 
-        /// <summary>Walks toward the destination at speed, facing where it goes, unless stopped.</summary>
+        /// <summary>Walks toward the destination at speed, turning toward where it goes at angularSpeed, unless stopped.</summary>
         internal void Simulate(float dt)
         {
             if (isStopped || target == null) return;
@@ -44,7 +44,8 @@ namespace UnityEngine.AI
             }
             transform.position += offset.normalized * step;
             Vector3 flat = new Vector3(offset.x, 0, offset.z);
-            if (flat.sqrMagnitude > 1e-8f) transform.rotation = Quaternion.LookRotation(flat);
+            if (flat.sqrMagnitude > 1e-8f)
+                transform.rotation = Quaternion.RotateTowards(transform.rotation, Quaternion.LookRotation(flat), angularSpeed * dt);
         }
     }
 }

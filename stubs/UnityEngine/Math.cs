@@ -234,6 +234,13 @@ namespace UnityEngine
             return Normalize(new Quaternion(c.x, c.y, c.z, 1f + dot));
         }
 
+        /// <summary>Turns from toward to by at most maxDegreesDelta degrees.</summary>
+        public static Quaternion RotateTowards(Quaternion from, Quaternion to, float maxDegreesDelta)
+        {
+            float angle = (float)Math.Acos(Math.Min(Math.Abs(Dot(from, to)), 1f)) * 2f * Mathf.Rad2Deg;
+            return angle < 1e-4f ? to : Slerp(from, to, maxDegreesDelta / angle);
+        }
+
         public static Quaternion Slerp(Quaternion a, Quaternion b, float t)
         {
             t = Mathf.Clamp01(t);
