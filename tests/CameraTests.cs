@@ -103,17 +103,18 @@ public class CameraTests
     [Fact]
     public void TheWheelSpinsWithTheArrowsAndShowsItsMotion()
     {
-        Engine.Reset();
-        Material motion = new Material(null);
-        Engine.RegisterScenes(("Wheel", () =>
+        Material Wheel()
         {
             GameObject wheel = new GameObject("Wheel");
             wheel.AddComponent<Rigidbody>();
             ExampleWheelController controller = wheel.AddComponent<ExampleWheelController>();
             controller.acceleration = 60;
             controller.motionVectorRenderer = wheel.AddComponent<MeshRenderer>();
-            controller.motionVectorRenderer.material = motion;
-        }));
+            return controller.motionVectorRenderer.material = new Material(null);
+        }
+        Engine.Reset();
+        Material motion = null;
+        Engine.RegisterScenes(("Wheel", () => motion = Wheel()));
         Engine.LoadFirstScene();
         Rigidbody body = UnityEngine.Object.FindObjectsOfType<Rigidbody>()[0];
 
@@ -128,6 +129,12 @@ public class CameraTests
 
         Host.Seconds(0.5f, ("DownArrow", 1));
         Assert.Equal(-70f, body.angularVelocity.x, 3);
+
+        // A second boot in the same process, here the game's, hands out other ids before the wheel runs.
+        Host.Boot();
+        motion = Wheel();
+        Host.Seconds(0.25f, ("UpArrow", 1));
+        Assert.Equal(0.15f, motion.GetFloat("_MotionAmount"), 3);
     }
 
     [Fact]

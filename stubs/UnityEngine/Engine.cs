@@ -58,7 +58,6 @@ namespace UnityEngine
             Random.Reset();
             SceneManager.Reset();
             LayerMask.Reset();
-            Shader.Reset();
             Cursor.lockState = CursorLockMode.None;
         }
 

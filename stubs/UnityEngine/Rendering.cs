@@ -36,9 +36,8 @@ namespace UnityEngine
 
     public class Shader : Object
     {
+        // Kept for the life of the process, as Unity's ids are, since games cache them in static fields.
         static readonly Dictionary<string, int> ids = new Dictionary<string, int>();
-
-        internal static void Reset() { ids.Clear(); }
 
         /// <summary>One of the shaders that the host added, or null.</summary>
         public static Shader Find(string name) { return Engine.FindShader(name); }
