@@ -382,12 +382,15 @@ public class Enemy : MonoBehaviour
 
     /// <summary>
     /// Only crtCoroutine is stopped. Coroutines started elsewhere, such as SmoothRot or SmoothSpot,
-    /// keep running.
+    /// keep running. An Alert stopped on the way leaves neither pending nor its chase behind.
     /// </summary>
     protected virtual void Action()
     {       
         if(crtCoroutine != null)
             StopCoroutine(crtCoroutine);
+        if (FollowingRoutine != null)
+            StopCoroutine(FollowingRoutine);
+        pending = false;
 
         switch (State)
         {

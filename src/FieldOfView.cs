@@ -41,18 +41,19 @@ public class FieldOfView : MonoBehaviour
         MeshFilter viewMeshFilter = GetComponent<MeshFilter>();
         viewMeshFilter.mesh = viewMesh;
 
-        // Rounds meshResolution up, e.g. 1.3 becomes 2, so the arrays hold 720 entries.
+        // Rounds meshResolution up, e.g. 1.3 becomes 2, so the arrays are sized for two rays a degree.
         int iterations = ((int)meshResolution < meshResolution) ? (int)meshResolution + 1 : (int)meshResolution; // If res is not an int, add one to div again de resolution.
         
-        // Sized for 360 degrees times the rounded resolution, which covers the ray points plus the
-        // edge points added between them.
-        viewPoints = new Vector3[360 * iterations];
+        // Sized for 360 degrees times the rounded resolution: one ray point per step plus the last
+        // ray, and up to two edge points between each pair of rays.
+        viewPoints = new Vector3[360 * iterations * 3 + 1];
         for (int i = 0; i < viewPoints.Length; i++)
         {
             viewPoints[i] = Vector3.zero;
         }
 
-        vertices = new Vector3[360 * iterations];
+        // The origin comes first, then every view point.
+        vertices = new Vector3[viewPoints.Length + 1];
         for (int i = 0; i < vertices.Length; i++)
         {
             vertices[i] = Vector3.zero;
@@ -123,7 +124,7 @@ public class FieldOfView : MonoBehaviour
             oldViewCast = newViewCast;
         }
 
-        int vertexCount = stepCount;
+        int vertexCount = viewPointsCount + 1;
         vertices[0] = Vector3.zero; // Position of the security cam
         // Vertex 0 is the origin, and each triangle fans from it through two neighbouring view
         // points.
@@ -141,7 +142,7 @@ public class FieldOfView : MonoBehaviour
 
         viewMesh.Clear();
         // Indices past the filled triangles are zeroed, which leaves those triangles degenerate.
-        for (int i = vertexCount * 3; i < triangles.Length; i++)
+        for (int i = (vertexCount - 2) * 3; i < triangles.Length; i++)
         {
             triangles[i] = 0;
         }

@@ -51,6 +51,23 @@ public class GuardTests
         Assert.True(Host.Until(() => guard.transform.eulerAngles.y < 0.5f, 0.7f));
         Assert.False(guard.Navigation.isStopped);
         Assert.Equal(GameManager.GameState.Gameplay, State);
+
+        // A glimpse while the alert waits, then the player runs off out of sight and out of the area.
+        Host.Boot(() =>
+        {
+            Enemy side = Kit.Guard<ZERT_Bot>(new Vector3(4, 1, 2), 60, 10);
+            side.transform.eulerAngles = new Vector3(0, 90, 0);
+            Host.Set(side, "lifeAreaRadius", 2.5f);
+            Host.Set(side, "waitAfterPlayerEntrance", 2f);
+        });
+        Host.StartLevel();
+        guard = Find<Enemy>();
+        Assert.True(Host.Until(() => { Host.Frames(1, ("Horizontal", 1), ("Run", 1)); return guard.State == EnemyState.PlayerSpotted; }, 1.5f));
+        Host.Seconds(0.3f, ("Vertical", -1), ("Run", 1));
+        Host.Seconds(0.5f);
+        Assert.Equal(EnemyState.Routine, guard.State);
+        Assert.False(guard.Navigation.isStopped);
+        Assert.Equal(GameManager.GameState.Gameplay, State);
     }
 
     [Fact]
@@ -256,7 +273,18 @@ public class GuardTests
             Assert.Equal(Vector3.zero, vertices[0]);
             Assert.Equal(5f, vertices[1].magnitude, 2);
             Assert.Equal(layer == "Window" ? 5f : 2.5f, vertices[5].z, 1);
+            // The fan ends on the last ray, at 45 degrees right, past the edge points found on the way.
+            Vector3 last = vertices[System.Linq.Enumerable.Max(GameObject.Find("FOV").GetComponent<MeshFilter>().mesh.triangles)];
+            Assert.True(Vector3.Distance(new Vector3(3.54f, 0, 3.54f), last) < 0.01f);
         }
+
+        Host.Boot(() =>
+        {
+            FieldOfView all = Kit.Eyes(Kit.Piece("Eye", new Vector3(20, 1, 0)), 360, 5);
+            Host.Set(all, "drawFOV", true);
+        });
+        Host.StartLevel();
+        Assert.Empty(Engine.Errors);
     }
 
     [Fact]
