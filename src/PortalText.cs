@@ -8,7 +8,8 @@ public class PortalText : MonoBehaviour {
 	void Start ()
     {
         parent = transform.parent.parent;
-        yOffset = parent.GetComponent<Collider>().bounds.max.y + 0.5f;
+        // The bounds are in world space, so the parent's own height is taken off.
+        yOffset = parent.GetComponent<Collider>().bounds.max.y - parent.position.y + 0.5f;
     }
 
     void Update()

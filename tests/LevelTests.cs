@@ -377,7 +377,8 @@ public class LevelTests
         Assert.Contains("door", Host.Played);
         Assert.Equal(Camera.main.transform.rotation, GameObject.Find("Sign").transform.rotation);
         Host.Seconds(5f);
-        Vector3 expected = Camera.main.WorldToScreenPoint(new Vector3(4, 1, 4) + new Vector3(0, 2.5f, 0));
+        // Half a unit above the top of the portal's collider, which reaches y = 2.
+        Vector3 expected = Camera.main.WorldToScreenPoint(new Vector3(4, 2.5f, 4));
         Assert.Equal(expected, GameObject.Find("Label").transform.position);
     }
 }
