@@ -61,6 +61,9 @@ public class Laser : OpeningItem
             yield return new WaitForSeconds(0.1f);
         }
 
+        // Flashing may end on either phase, so the laser is left drawn.
+        GameManager.Instance.Player.SendLaserToComputeShader(id, collider.bounds.min, collider.bounds.max, true);
+
         // Laser is not taking input from triggers
         pending = false;
     }

@@ -96,6 +96,10 @@ public class SecurityLaser : OpeningItem
     IEnumerator Alert(Enemy enemy)
     {
         Vector3 lastDest = Vector3.zero;
+        // An enemy already on its way here from an earlier trip is left to that trip, which holds
+        // its previous route.
+        if (enemy.Navigation.destination.Approximately(transform.position, 1))
+            yield break;
         // Saved before redirecting so the enemy can resume its previous route.
         lastDest = enemy.Navigation.destination;
 
@@ -106,8 +110,8 @@ public class SecurityLaser : OpeningItem
     }
 
     /// <summary>
-    /// Alternates visibility every 0.1 seconds for flashingTime seconds, then accepts triggers
-    /// again.
+    /// Alternates visibility every 0.1 seconds for flashingTime seconds, then draws the laser as its
+    /// collider stands and accepts triggers again.
     /// </summary>
     IEnumerator FlashAfterTrigger()
     {
@@ -123,6 +127,9 @@ public class SecurityLaser : OpeningItem
             counter += 0.1f;
             yield return new WaitForSeconds(0.1f);
         }
+
+        // Flashing may end on either phase, so the drawing is left matching the collider.
+        GameManager.Instance.Player.SendLaserToComputeShader(id, collider.bounds.min, collider.bounds.max, collider.enabled);
 
         // Laser is not taking input from triggers
         pending = false;

@@ -182,7 +182,7 @@ public class LevelTests
             Host.Set(p, "discoverSpeed", 2f);
             GameObject laser = Kit.Piece("Laser", new Vector3(-3, 1, 0));
             Kit.Trigger<CapsuleCollider>(laser, Vector3.one);
-            Host.Set(laser.AddComponent<Laser>(), "flashingTime", 0.5f);
+            Host.Set(laser.AddComponent<Laser>(), "flashingTime", 0.4f);
             BuildDoor(p, laser.GetComponent<Laser>(), null);
         });
         Host.StartLevel();
@@ -206,6 +206,7 @@ public class LevelTests
         Host.Seconds(0.1f, ("Horizontal", -1));
         Assert.NotEqual(flash, draw());
         Host.Seconds(1.5f, ("Horizontal", -1));
+        Assert.Equal(1, Convert.ToInt32(draw()));
         Assert.True(laser.IsOn);
         Assert.True(door.IsOpened);
         Assert.False(door.transform.GetChild(0).GetComponent<Collider>().enabled);
@@ -228,7 +229,7 @@ public class LevelTests
             SecurityLaser s = laser.AddComponent<SecurityLaser>();
             Host.Set(s, "timeBeforeSpawn", 1f);
             Host.Set(s, "activeRate", 1f);
-            Host.Set(s, "flashingTime", 0.3f);
+            Host.Set(s, "flashingTime", 0.4f);
             Host.Set(s, "enemyTab", new[] { guard });
         });
         Host.StartLevel();
@@ -247,6 +248,15 @@ public class LevelTests
         Assert.Contains("laser_sound", Host.Played);
         Assert.True(beam.GetComponent<SecurityLaser>().IsOn);
         Assert.Equal(beam.transform.position, guard.Navigation.destination);
+
+        // Tripped again when it comes back on, with the guard still on its way: it blinks, ends
+        // drawn, and the guard still goes back where it was going once it has come.
+        Host.Seconds(1.7f);
+        Assert.Equal(2, Host.Played.FindAll(clip => clip == "laser_sound").Count);
+        Assert.True(beam.enabled);
+        Assert.Equal(1, Convert.ToInt32(Kit.BufferField("laserBuffer", "LaserData", 0, "draw")));
+        Host.Seconds(1.5f, ("Horizontal", 1));
+        Assert.True(Host.Until(() => guard.Navigation.destination == new Vector3(-15, 1, -15), 15f));
     }
 
     [Fact]
