@@ -74,13 +74,14 @@ public class SecurityCamera : MonoBehaviour
     }
 
     /// <summary>
-    /// Each pass lerps from wherever the transform currently is toward target or pos, pauses, flips
-    /// direction and starts itself again, so it runs until the object is stopped.
+    /// Each pass lerps from the end the last pass reached toward target or pos, pauses, flips
+    /// direction and starts itself again, so it runs until the object is stopped. The angles read
+    /// back from the transform would wrap, and send the return the long way around.
     /// </summary>
     public IEnumerator SmoothRot()
     {
         float progress = 0;
-        Vector3 startingRot = transform.eulerAngles;
+        Vector3 startingRot = onComeBack ? target : pos;
         // Progress can pass rotTime on the last frame, so the lerp is clamped and lands exactly on
         // the end angle.
         while (progress <= rotTime)

@@ -227,6 +227,13 @@ public class GuardTests
         Assert.Equal(30f, Kit.EnemyData(0, "viewAngle"));
         Assert.Equal(5f, Kit.EnemyData(0, "lifeAreaRadius"));
 
+        // Past 360 the sweep goes back the short way: from 300 up to 30, then down through 345.
+        Host.Boot(() => Host.Set(Kit.Camera<SecurityCamera>(new Vector3(10, 1, 10), 300, 60, 5), "pauseDuration", 1f));
+        Host.StartLevel();
+        cam = Find<SecurityCamera>().transform;
+        Host.Seconds(2.6f);
+        Assert.True(Vector3.Angle(Quaternion.Euler(0, 345, 0) * Vector3.forward, cam.TransformDirection(Vector3.forward)) < 20f);
+
         Host.Boot(() => Host.Set(Kit.Camera<SecurityCamera>(new Vector3(5, 1, 0), 270, 60, 10), "angle", 0f));
         Host.StartLevel();
         Host.Seconds(0.5f);
