@@ -97,8 +97,15 @@ public class Ability : MonoBehaviour
 
 
         // Subscribed once since the object persists, resetting particles and cooldown on each
-        // load.
-        SceneManager.sceneLoaded += (Scene scene, LoadSceneMode loadSceneMode) => { Reinitialize(); };
+        // load, and removed in OnDestroy.
+        SceneManager.sceneLoaded += OnSceneLoaded;
+    }
+
+    void OnSceneLoaded(Scene scene, LoadSceneMode loadSceneMode) { Reinitialize(); }
+
+    void OnDestroy()
+    {
+        SceneManager.sceneLoaded -= OnSceneLoaded;
     }
 
 

@@ -279,12 +279,13 @@ public class Remains : MonoBehaviour
 
         material.SetBuffer("particleBuffer", particleBuffer);
 
-        // Subscribed with a lambda, so it is never removed and still runs after this object is
-        // destroyed.
-        SceneManager.sceneLoaded += (scene, loadSceneMode) =>
-        {
-            ReinitializeBufferData();
-        };
+        // Removed in OnDestroy, so it does not run after this object is destroyed.
+        SceneManager.sceneLoaded += OnSceneLoaded;
+    }
+
+    private void OnSceneLoaded(Scene scene, LoadSceneMode loadSceneMode)
+    {
+        ReinitializeBufferData();
     }
 
     private struct PlayerData
@@ -459,6 +460,8 @@ public class Remains : MonoBehaviour
     /// </summary>
     private void OnDestroy()
     {
+        SceneManager.sceneLoaded -= OnSceneLoaded;
+
         if (particleBuffer != null)
         {
             particleBuffer.Release();

@@ -189,6 +189,13 @@ public class PlayerTests
         Host.Frames(1);
         Assert.False(remains.Absorbing);
         Assert.False(AudioService.Instance.GetAudioSource("absorb").isPlaying);
+
+        // Once destroyed, the remains no longer answer a scene load.
+        UnityEngine.Object.Destroy(Ability.gameObject);
+        Host.Frames(1);
+        UnityEngine.SceneManagement.SceneManager.LoadScene(Scenes.Level);
+        Host.Frames(1);
+        Assert.Equal(Scenes.Level, UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
     }
 
     [Fact]
