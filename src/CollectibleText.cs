@@ -4,13 +4,22 @@ using UnityEngine;
 public class CollectibleText : MonoBehaviour
 {
 	Text text;
+	GameManager manager;
 	// Use this for initialization
 	void Start () {
 		text = GetComponent<Text>();
-		// Shows the manager's total, which equals the value passed in. This handler is never
-		// removed.
-		AMonoBehaviourSingleton<GameManager>.Instance.OnCollectibleUpdate += delegate (int value) {
-			text.text = "X " + AMonoBehaviourSingleton<GameManager>.Instance.NbCollectibles;
-			};
+		manager = AMonoBehaviourSingleton<GameManager>.Instance;
+		// Shows the manager's total, which equals the value passed in. The handler is removed in
+		// OnDestroy.
+		manager.OnCollectibleUpdate += UpdateText;
+	}
+
+	void UpdateText (int value) {
+		text.text = "X " + AMonoBehaviourSingleton<GameManager>.Instance.NbCollectibles;
+	}
+
+	void OnDestroy () {
+		if (manager != null)
+			manager.OnCollectibleUpdate -= UpdateText;
 	}
 }

@@ -41,12 +41,14 @@ public class Door : MonoBehaviour
         secondCollider.enabled = !IsOpened;
 
         // Subscribes to the static event, so any opening item in the scene triggers this check,
-        // not only linked ones.
-        OpeningItem.OnActivate += () =>
-        {
-            CheckButtons();
-        };
+        // not only linked ones. The handler is removed in OnDestroy.
+        OpeningItem.OnActivate += CheckButtons;
 
+    }
+
+    void OnDestroy()
+    {
+        OpeningItem.OnActivate -= CheckButtons;
     }
 
     /// <summary>

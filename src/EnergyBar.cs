@@ -13,10 +13,18 @@ public class EnergyBar : MonoBehaviour
         // Uses the Image on this object or its nearest parent.
         energyBar = transform.GetComponentInParent<Image>();
         energyBar.fillAmount = 1;
-        player.OnHPUpdate += delegate (float value)
-        {
-            // Fill is energy over max, e.g. 30 of 120 gives 0.25.
-            energyBar.fillAmount = value / player.MaxEnergy;
-        };
+        player.OnHPUpdate += UpdateBar;
+    }
+
+    void UpdateBar(float value)
+    {
+        // Fill is energy over max, e.g. 30 of 120 gives 0.25.
+        energyBar.fillAmount = value / player.MaxEnergy;
+    }
+
+    void OnDestroy()
+    {
+        if (player != null)
+            player.OnHPUpdate -= UpdateBar;
     }
 }
