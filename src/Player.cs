@@ -202,9 +202,9 @@ public class Player : MonoBehaviour
             psIdle.Play();
         }
 
-        // Set to true on every level load, so the message for an exit touched without files is
-        // muted after any reload.
-        hasPassedDoorWithFiles = true;
+        // Cleared on every level load, so the message for an exit touched without files plays
+        // again in the new level.
+        hasPassedDoorWithFiles = false;
     }
 
     private void UpdateState()
@@ -432,7 +432,9 @@ public class Player : MonoBehaviour
 
     private void OnDrawGizmos()
     {
-        Gizmos.DrawWireSphere(this.transform.position, ability.absorb.attractRadius);
+        // The ability exists only once Awake has run, so not in edit mode.
+        if (ability != null)
+            Gizmos.DrawWireSphere(this.transform.position, ability.absorb.attractRadius);
     }
 
     private void OnTriggerEnter(Collider collider)

@@ -29,7 +29,7 @@ public class LevelTests
         Assert.Contains("collectibles", Host.Played);
         Assert.Single(GameObject.FindGameObjectsWithTag("Collectible"));
         Assert.DoesNotContain("door", Host.Played);
-        Assert.DoesNotContain("door_without_files", Host.Played);
+        Assert.Contains("door_without_files", Host.Played);
         Assert.Equal(GameManager.GameState.Gameplay, GameManager.Instance.State);
 
         Host.Seconds(1f, ("Vertical", 1));
