@@ -173,7 +173,7 @@ public class DrawSonar : MonoBehaviour
         // Render data using one of many Unity mesh properties
         viewMesh.Clear();
         // Zeroes leftover indices from a larger earlier arc so they form degenerate triangles.
-        for (int i = vertexTotal * 3; i < triangles.Length; i++)        // Iterate through rest of indexes
+        for (int i = Mathf.Max(vertexTotal - 2, 0) * 3; i < triangles.Length; i++)        // Iterate through rest of indexes
         {
             triangles[i] = 0;                                           // Set triangle index to 0
         }
