@@ -24,6 +24,7 @@ public class CameraBehaviour : MonoBehaviour
     private float radius;
     private Vector3 defaultPosition;
     private BloomModel.Settings settings;
+    private Coroutine slerpRoutine;
 
     public Transform Target
     {
@@ -35,8 +36,13 @@ public class CameraBehaviour : MonoBehaviour
     {
         get { return slerpMultiplier; }
         // The setter starts a coroutine instead of assigning, so the getter reaches the new value
-        // only after the ramp.
-        set { StartCoroutine(SmoothSlerpTansition(value)); }
+        // only after the ramp. A ramp still running is stopped, so two never pull against each other.
+        set
+        {
+            if (slerpRoutine != null)
+                StopCoroutine(slerpRoutine);
+            slerpRoutine = StartCoroutine(SmoothSlerpTansition(value));
+        }
     }
 
     public Vector3 Offset
