@@ -216,8 +216,8 @@ public class GUIMgr : AMonoBehaviourSingleton<GUIMgr>
 
         SceneManager.sceneUnloaded += delegate (Scene scene)
         {
-            //if we unload the GUI
-            if (scene == SceneManager.GetSceneByName(MENUS_SCENE_NAME))
+            //if we unload the GUI (by name, since a lookup finds only loaded scenes)
+            if (scene.name == MENUS_SCENE_NAME)
             {
                 HideAllMenusOfType(EMenuInitializeScene.MainMenu);
             }
