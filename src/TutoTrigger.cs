@@ -128,7 +128,13 @@ public class TutoTrigger : MonoBehaviour {
             {
                 pressARenderer[count].enabled = !pressARenderer[count].enabled;
 
-                yield return new WaitForSeconds(1);
+                // Blinks once a second, but reads the input every frame so a short press is not missed.
+                float blink = 0;
+                while (blink < 1 && !(Input.GetAxis("Run") > 0))
+                {
+                    blink += Time.deltaTime;
+                    yield return null;
+                }
             }
 
             pressARenderer[count].enabled = false;
