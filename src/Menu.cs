@@ -16,7 +16,7 @@ public class Menu
     public void Initialize()
     {
         // Creates a new instance each call; one already made is not destroyed.
-        MenuInstanciated = (GameObject)GameObject.Instantiate(MenuPrefab);
+        MenuInstanciated = GameObject.Instantiate(MenuPrefab);
     }
 
     /// <summary>

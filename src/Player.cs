@@ -304,10 +304,10 @@ public class Player : MonoBehaviour
         // Base stats
         Energy = characteristics.maxEnergy;
         State = PlayerState.Walking;
-        signature = GetComponentInChildren<Signature>() as Signature;
+        signature = GetComponentInChildren<Signature>();
         signature.NbUses = signature.UsesPerLevel;
 
-        controller = GetComponent<CharacterController>() as CharacterController;
+        controller = GetComponent<CharacterController>();
 
         // Save ref
         ability = Instantiate(abilityPrefab).GetComponent<Ability>();
@@ -515,8 +515,8 @@ public class Player : MonoBehaviour
 
         if (outOfTutoTrigger)
         {
-            (Camera.main.GetComponent(typeof(CameraBehaviour)) as CameraBehaviour).Target = transform;
-            (Camera.main.GetComponent(typeof(CameraBehaviour)) as CameraBehaviour).SlerpMultiplier = 1f;
+            Camera.main.GetComponent<CameraBehaviour>().Target = transform;
+            Camera.main.GetComponent<CameraBehaviour>().SlerpMultiplier = 1f;
         }
     }
 }

@@ -414,7 +414,7 @@ public class Remains : MonoBehaviour
 
         if (Absorbing)
         {
-            (Camera.main.GetComponent(typeof(CameraBehaviour)) as CameraBehaviour).Shake();
+            Camera.main.GetComponent<CameraBehaviour>().Shake();
             computeShader.SetFloats("playerPos", Vector3ToFloatTab(GameManager.Instance.Player.transform.position));
 
             // Player gets energy
