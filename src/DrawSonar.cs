@@ -142,12 +142,12 @@ public class DrawSonar : MonoBehaviour
             if (i % 2 != 0)
             {
 
-                currentPoint = transform.position + DirFromAngle(angle, true) * (viewRadius - circleThickness);
+                currentPoint = transform.position + direction * (viewRadius - circleThickness);
 
             }
             else
             {
-                currentPoint = transform.position + DirFromAngle(angle, true) * viewRadius;
+                currentPoint = transform.position + direction * viewRadius;
             }
             viewPoints[vertexCount++] = currentPoint;      //IMPORTANT : Move on and process next View Point by incrementing the vertexCount
         }

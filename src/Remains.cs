@@ -75,8 +75,7 @@ public class Remains : MonoBehaviour
 
     private float[] Vector3ToFloatTab(Vector3 value)
     {
-        float[] tab = { value.x, value.y, value.z };
-        return tab;
+        return new float[] { value.x, value.y, value.z };
     }
 
     // Appelé au changement de niveau

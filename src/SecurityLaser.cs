@@ -95,13 +95,12 @@ public class SecurityLaser : OpeningItem
     // Sends AI to start investigation
     IEnumerator Alert(Enemy enemy)
     {
-        Vector3 lastDest = Vector3.zero;
         // An enemy already on its way here from an earlier trip is left to that trip, which holds
         // its previous route.
         if (enemy.Navigation.destination.Approximately(transform.position, 1))
             yield break;
         // Saved before redirecting so the enemy can resume its previous route.
-        lastDest = enemy.Navigation.destination;
+        Vector3 lastDest = enemy.Navigation.destination;
 
         enemy.Navigation.SetDestination(transform.position);                       // Set enemy NAV agent destination to this component
         // Waits until within 1 unit; an enemy that never arrives keeps this coroutine running.

@@ -99,9 +99,7 @@ public class Stuxnet : Enemy
         navigation.speed = moveSpeed;
         if (Vector3.Distance(AMonoBehaviourSingleton<GameManager>.Instance.Player.transform.position, transform.position) <= distanceTriggerSound)
         {
-            AudioSource audioSrc = GetComponent<AudioSource>();
-            // The AudioService source replaces the one fetched just above.
-            audioSrc = AMonoBehaviourSingleton<AudioService>.Instance.GetAudioSource("tp_stuxnet", false);
+            AudioSource audioSrc = AMonoBehaviourSingleton<AudioService>.Instance.GetAudioSource("tp_stuxnet", false);
             // A fully 3D source with rolloff between half and all of distanceTriggerSound, so it
             // fades with distance from the arrival point.
             audioSrc.spatialBlend = 1;

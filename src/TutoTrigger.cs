@@ -83,8 +83,6 @@ public class TutoTrigger : MonoBehaviour {
     {
         if (transform.childCount != 0 && col.transform.tag == "Player")
         {
-            Vector3 dest = transform.position + camOffSet;
-
             cam.GetComponent<CameraBehaviour>().SlerpMultiplier = 0.1f;
             cam.GetComponent<CameraBehaviour>().Target = transform;
 
