@@ -42,11 +42,11 @@ public class FieldOfView : MonoBehaviour
         viewMeshFilter.mesh = viewMesh;
 
         // Rounds meshResolution up, e.g. 1.3 becomes 2, so the arrays are sized for two rays a degree.
-        int iterations = ((int)meshResolution < meshResolution) ? (int)meshResolution + 1 : (int)meshResolution; // If res is not an int, add one to div again de resolution.
+        int res = ((int)meshResolution < meshResolution) ? (int)meshResolution + 1 : (int)meshResolution; // If res is not an int, add one to div again de resolution.
         
         // Sized for 360 degrees times the rounded resolution: one ray point per step plus the last
         // ray, and up to two edge points between each pair of rays.
-        viewPoints = new Vector3[360 * iterations * 3 + 1];
+        viewPoints = new Vector3[360 * res * 3 + 1];
         for (int i = 0; i < viewPoints.Length; i++)
         {
             viewPoints[i] = Vector3.zero;
