@@ -253,7 +253,7 @@ public class Remains : MonoBehaviour
             laserData.Add(new LaserData());
         }
 
-        posData = new PosData[360];
+        posData = new PosData[posBuffer.count];
         for (int i = 0; i < posData.Length; i++)
         {
             posData[i] = new PosData();
@@ -385,7 +385,7 @@ public class Remains : MonoBehaviour
 
             // Copies one position per degree of the arc; the cursor wraps through the live
             // particles.
-            for (int i = 0; i < Mathf.Min(shape.arc,360); i++)
+            for (int i = 0; i < Mathf.Min(shape.arc, posData.Length); i++)
             {
                 posData[i].position = particles[IndexParticle++].position;
             }
