@@ -30,8 +30,7 @@ public class Stuxnet : Enemy
         set
         {
             stepCount = value;
-            // Writing 0 at the path end flips the flag again, right after it was cleared at line
-            // 185.
+            // Writing 0 at the path end flips the flag again, right after EnemyRoutine cleared it.
             isReadyToTp = !isReadyToTp;
         }
     }
