@@ -19,7 +19,6 @@ public class TutoTrigger : MonoBehaviour {
     private GameObject textPrefab;
 
     Renderer[] pressARenderer;
-    Vector3 camOffSet = Vector3.zero;
 
     Camera cam;
     Collider myCollider;
@@ -72,9 +71,6 @@ public class TutoTrigger : MonoBehaviour {
         }
 
         cam = Camera.main;
-
-        if (cam.GetComponent<CameraBehaviour>())
-            camOffSet = cam.GetComponent<CameraBehaviour>().Offset;
 
 
     }
